@@ -1,0 +1,34 @@
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Info;
+using System.Windows;
+using System.Windows.Controls;
+using EvlaBex.Base;
+using EvlaBex.Base.Models;
+
+namespace EvlaBex.Phone.Pages
+{
+    public partial class LoginPage : PhoneApplicationPage
+    {
+        readonly VMLogin VM;
+
+        public LoginPage ()
+        {
+            InitializeComponent();
+
+            DataContext = VM = new VMLogin();
+        }
+
+        void Login_Click (object sender, RoutedEventArgs e)
+        {
+            // The raw password text goes straight to the view model. Validation and the result are
+            // handled there.
+            VM.Login(tbUserName.Text, tbPassword.Password);
+        }
+
+        void Logout_Click (object sender, RoutedEventArgs e)
+        {
+            // Logout needs no input from the form.
+            VM.Logout();
+        }
+    }
+}
