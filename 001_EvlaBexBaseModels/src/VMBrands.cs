@@ -70,6 +70,11 @@ namespace EvlaBex.Base.Models
             }
         }
 
+        protected override void OnAllChanged()
+        {
+            Notify(() => BrandGroups);
+        }
+
         /// <summary>
         /// Digits fold into "#", so "3M" gives "#" and "Audi" gives "a". Other first characters
         /// become their own key, outside the fixed set. Needs a non-empty Name.
