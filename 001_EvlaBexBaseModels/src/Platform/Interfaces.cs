@@ -37,6 +37,9 @@ namespace EvlaBex.Base.Platform
         void Pin(IPinnable pinnable);
     }
 
+    /// <summary>
+    /// The player's state; the first four values stand in the order of the phone's own.
+    /// </summary>
     public enum AudioPlayState
     {
         Unknown,

@@ -1,6 +1,5 @@
 namespace EvlaBex.Phone.Controls {
 	using Microsoft.Phone.Controls;
-	using Microsoft.Phone.Net.NetworkInformation;
 	using Microsoft.Phone.Shell;
 	using Microsoft.Phone.Tasks;
 	using System;

@@ -1,4 +1,3 @@
-using Microsoft.Phone.Controls.Primitives;
 using System;
 using System.Windows;
 using System.Windows.Controls;

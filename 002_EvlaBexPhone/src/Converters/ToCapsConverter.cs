@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Globalization;
 namespace EvlaBex.Phone.Converters

@@ -46,7 +46,7 @@ namespace EvlaBex.Phone.Imp
 
         public Base.Platform.AudioPlayState CurrentState
         {
-            get { return BackgroundAudioPlayer.Instance.PlayerState; }
+            get { return (Base.Platform.AudioPlayState)BackgroundAudioPlayer.Instance.PlayerState; }
         }
 
         public bool IsPlaying()

@@ -1,3 +1,4 @@
+using System.Net;
 using EvlaBex.Base.Platform;
 
 namespace EvlaBex.Phone.Imp

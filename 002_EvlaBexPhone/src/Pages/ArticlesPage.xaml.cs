@@ -1,16 +1,12 @@
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using Microsoft.Xna.Framework.Media;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using EvlaBex.Base;
-using EvlaBex.Base.Mobile;
 using EvlaBex.Base.Models;
-using EvlaBex.Base.Threading;
 using EvlaBex.Phone.Controls;
 
 namespace EvlaBex.Phone.Pages

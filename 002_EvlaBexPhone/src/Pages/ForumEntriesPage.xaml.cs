@@ -98,7 +98,7 @@ namespace EvlaBex.Phone.Pages
         {
             // A forum's threads are fetched lazily, the first time its pivot item is selected
             // while its list is still empty.
-            var forum = this.thePiv.SelectedItem as VMForumEntries;
+            var forum = this.thePiv.SelectedItem as VMForum;
             if (forum != null && forum.Items.Count == 0)
             {
                 forum.Refresh();

@@ -1,5 +1,4 @@
 using Microsoft.Phone.Controls;
-using Microsoft.Phone.Info;
 using System.Windows;
 using System.Windows.Controls;
 using EvlaBex.Base;

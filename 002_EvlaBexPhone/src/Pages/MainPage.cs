@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using EvlaBex.Base;
 using EvlaBex.Base.Models;
 using EvlaBex.Base.Platform;
-using EvlaBex.Base.Storage;
 using EvlaBex.Phone.Controls;
-using EvlaBex.Phone.Extensions;
 
 namespace EvlaBex.Phone.Pages
 {

@@ -36,5 +36,17 @@ namespace System.Windows
                 fe.Visibility = Visibility.Visible;
         }
 
+        /// <summary>
+        /// Shows the element at once, fully opaque.
+        /// </summary>
+        public static void ShowQuick(this FrameworkElement fe)
+        {
+            if (fe != null)
+            {
+                fe.Opacity = 1;
+                fe.Visibility = Visibility.Visible;
+            }
+        }
+
     }
 }
