@@ -137,7 +137,7 @@ namespace EvlaBex.Phone
 
 					var id = str.Substring(len);
 
-					return new Uri("/LoginPage.xaml?SessionId=" + id, UriKind.Relative);
+					return new Uri("/Pages/LoginPage.xaml?SessionId=" + id, UriKind.Relative);
 				}
 				return uri;
 			}

@@ -39,8 +39,16 @@ namespace EvlaBex.PhoneHost
                 var manifest = System.Xml.Linq.XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "WMAppManifest.xml"));
                 startUri = "/" + manifest.Descendants("DefaultTask").First().Attribute("NavigationPage").Value;
             }
-            Frame.Navigate(new Uri(startUri, UriKind.Relative));
+            Frame.Navigate(Launch(startUri));
             Settle();
+        }
+
+        /// <summary>
+        /// A tile's address as it is; a link of another app's scheme as the phone hands it on.
+        /// </summary>
+        private static Uri Launch(string uri)
+        {
+            return new Uri(uri.Contains("://") ? "/Protocol?encodedLaunchUri=" + Uri.EscapeDataString(uri) : uri, UriKind.Relative);
         }
 
         public static void Main(string[] args)
@@ -65,12 +73,13 @@ namespace EvlaBex.PhoneHost
                 if (words[0] == "wait")
                 {
                     var until = DateTime.Now.AddSeconds(10);
-                    while (!Screen(false).Contains(arg) && DateTime.Now < until)
+                    Func<bool> shown = () => { Asked.AddRange(System.Windows.Phone.Take()); return (Screen(false) + string.Join("\n", Asked)).Contains(arg); };
+                    while (!shown() && DateTime.Now < until)
                     {
                         Pump(false);
                         Thread.Sleep(20);
                     }
-                    if (!Screen(false).Contains(arg))
+                    if (!shown())
                         Asked.Add("error: timed out waiting for \"" + arg + "\"");
                     return Screen();
                 }
@@ -133,7 +142,7 @@ namespace EvlaBex.PhoneHost
                     InputPrompt.Open.Close(verb == "ok" ? PopUpResult.Ok : PopUpResult.Cancelled);
                     break;
                 case "rotate": page.Rotate(); break;
-                case "open": Frame.Navigate(new Uri(arg, UriKind.Relative)); break;
+                case "open": Frame.Navigate(Launch(arg)); break;
                 case "tick": Deployment.Current.Dispatcher.RunPending(true); break;
                 default: throw new InvalidOperationException("unknown command: " + verb);
             }
@@ -259,7 +268,8 @@ namespace EvlaBex.PhoneHost
         {
             var page = Frame.Content as PhoneApplicationPage;
             var sb = new StringBuilder();
-            sb.AppendLine("== " + (page == null ? "(no page)" : page.GetType().Name) + " " + Frame.CurrentSource + (page != null && page.Orientation.HasFlag(PageOrientation.Landscape) ? " [landscape]" : ""));
+            sb.AppendLine("== " + (page == null ? "(no page)" : page.GetType().Name) + " " + Frame.CurrentSource + (page != null && page.Orientation.HasFlag(PageOrientation.Landscape) ? " [landscape]" : "")
+                + (page != null && page.Background is System.Windows.Media.SolidColorBrush ? " background " + ((System.Windows.Media.SolidColorBrush)page.Background).Color : ""));
             foreach (var e in Visible(page))
                 Describe(sb, e);
             if (page != null && SystemTray.Indicators.ContainsKey(page) && SystemTray.Indicators[page].IsVisible)
@@ -298,13 +308,18 @@ namespace EvlaBex.PhoneHost
             else if (e is PasswordBox)
                 sb.AppendLine("password" + name + ": " + new string('*', ((PasswordBox)e).Password.Length));
             else if (e is Image && ((Image)e).Source is BitmapImage)
-                sb.AppendLine("image: " + ((Image)e).Source);
+            {
+                var t = e.RenderTransform as System.Windows.Media.CompositeTransform;
+                sb.AppendLine("image: " + ((Image)e).Source + (t == null || t.TranslateX == 0 && t.TranslateY == 0 && t.ScaleX == 1 ? "" : string.Format(CultureInfo.InvariantCulture, " (at {0:0.#},{1:0.#} zoom {2:0.##})", t.TranslateX, t.TranslateY, t.ScaleX)));
+            }
             else if (e is Slider)
                 sb.AppendLine("slider" + name + ": " + ((Slider)e).Value.ToString("0.#", CultureInfo.InvariantCulture) + " of " + ((Slider)e).Maximum.ToString("0.#", CultureInfo.InvariantCulture) + (((Slider)e).IsEnabled ? "" : " (disabled)"));
             else if (e is ListPicker)
                 sb.AppendLine("picker" + name + ": " + Text(((ListPicker)e).LogicalChildren.ElementAtOrDefault(((ListPicker)e).SelectedIndex) ?? new TextBlock()) + " of " + ((ListPicker)e).LogicalChildren.Count());
             else if (e is Pivot)
                 sb.AppendLine("pivot" + name + ": " + string.Join(" | ", e.LogicalChildren.Select((c, i) => (i == ((Pivot)e).SelectedIndex ? "*" : "") + (((PivotItem)c).Header ?? "").ToString().ToUpper())));
+            else if (e is Panel && (e.Margin.Left > 1 || e.Opacity < 1))
+                sb.AppendLine("indent " + e.Margin.Left + ", opacity " + e.Opacity.ToString("0.#", CultureInfo.InvariantCulture) + ":");
             else if (e is ListBox)
                 sb.AppendLine("list" + name + ": " + ((ListBox)e).View.Count + " items, from " + (((ListBox)e).FirstVisible + 1));
             else if (e is WebBrowser && ((WebBrowser)e).Html != null)
@@ -312,7 +327,7 @@ namespace EvlaBex.PhoneHost
                 var html = ((WebBrowser)e).Html;
                 var body = Regex.Match(html, "<body>(.*)</body>", RegexOptions.Singleline).Groups[1].Value;
                 sb.AppendLine("browser: " + System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(body, "<(p|div|br)[^>]*>", " "), "<[^>]*>", "")).Trim());
-                foreach (Match m in Regex.Matches(body, "<(a|img)[^>]*(href|src)='?\"?([^'\" >]*)"))
+                foreach (Match m in Regex.Matches(body, "<(a|img)[^>]*(href|src)=['\"]([^'\"]*)"))
                     sb.AppendLine("  " + (m.Groups[1].Value == "a" ? "link: " : "image: ") + System.Net.WebUtility.HtmlDecode(m.Groups[3].Value));
             }
         }

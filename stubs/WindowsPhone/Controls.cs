@@ -95,27 +95,34 @@ namespace System.Windows.Controls
 
     public class ToggleButton : Button
     {
-        public bool? IsChecked { get; set; } = false;
+        private bool? _isChecked = false;
+        public bool? IsChecked { get { return _isChecked; } set { _isChecked = value; OnIsChecked(); } }
+        internal virtual void OnIsChecked() { }
         internal override void OnClick() { IsChecked = IsChecked != true; base.OnClick(); }
     }
 
     public class CheckBox : ToggleButton { }
 
+    /// <summary>
+    /// Checking one radio button unchecks the others of its group on the page.
+    /// </summary>
     public class RadioButton : ToggleButton
     {
         public string GroupName { get; set; }
 
-        internal override void OnClick()
+        internal override void OnIsChecked()
         {
+            if (IsChecked != true)
+                return;
             var root = (FrameworkElement)this;
             while (root.Parent != null)
                 root = root.Parent;
             foreach (var other in XamlLoader.Descendants(root).OfType<RadioButton>())
                 if (other != this && other.GroupName == GroupName)
                     other.IsChecked = false;
-            IsChecked = false;
-            base.OnClick();
         }
+
+        internal override void OnClick() { IsChecked = false; base.OnClick(); }
     }
 
     public class Image : FrameworkElement

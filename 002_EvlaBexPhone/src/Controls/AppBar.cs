@@ -121,7 +121,7 @@ namespace EvlaBex.Phone.Controls {
 
 			AboutItem.Click += (s, e) => LaunchIfDifferentPage("/Pages/AboutPage.xaml");
 			ForumButton.Click += (s, e) => LaunchIfDifferentPage("/Pages/ForumsPage.xaml");
-			NewsButton.Click += (s, e) => LaunchIfDifferentPage("/Pages/NewsPage.xaml");
+			NewsButton.Click += (s, e) => LaunchIfDifferentPage("/NewsPage.xaml");
 			LoginItem.Click += (s, e) => LaunchIfDifferentPage("/Pages/LoginPage.xaml");
 			MediaButton.Click += (s, e) => LaunchIfDifferentPage("/Pages/MediaPage.xaml");
 			SectionsButton.Click += (s, e) => LaunchIfDifferentPage("/Pages/SectionsPage.xaml");

@@ -28,6 +28,9 @@ namespace EvlaBex.Phone.Pages
             this.DataContext = App.MainVM.Forums;
             this.Loaded += delegate
             {
+                // A pinned forum opens before the forums may have loaded; the pivot follows
+                // Active once they have.
+                App.MainVM.Forums.Load();
                 this.InitArticleViewer();
             };
 

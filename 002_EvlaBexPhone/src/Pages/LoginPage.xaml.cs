@@ -17,6 +17,16 @@ namespace EvlaBex.Phone.Pages
             DataContext = VM = new VMLogin();
         }
 
+        protected override void OnNavigatedTo (System.Windows.Navigation.NavigationEventArgs e)
+        {
+            base.OnNavigatedTo(e);
+
+            // The authorize link carries the session key that the site handed out.
+            string sessionId;
+            if (NavigationContext.QueryString.TryGetValue("SessionId", out sessionId))
+                VM.Login(sessionId);
+        }
+
         void Login_Click (object sender, RoutedEventArgs e)
         {
             // The raw password text goes straight to the view model. Validation and the result are
