@@ -22,6 +22,7 @@ namespace EvlaBex.PhoneHost
     {
         private readonly PhoneApplicationFrame Frame;
         private readonly List<string> Asked = new List<string>();
+        private string LastShown = "";
 
         /// <summary>
         /// Creates the App, raises its launching event and opens the start page of the manifest,
@@ -73,7 +74,7 @@ namespace EvlaBex.PhoneHost
                 if (words[0] == "wait")
                 {
                     var until = DateTime.Now.AddSeconds(10);
-                    Func<bool> shown = () => { Asked.AddRange(System.Windows.Phone.Take()); return (Screen(false) + string.Join("\n", Asked)).Contains(arg); };
+                    Func<bool> shown = () => { Asked.AddRange(System.Windows.Phone.Take()); return (LastShown + Screen(false) + string.Join("\n", Asked)).Contains(arg); };
                     while (!shown() && DateTime.Now < until)
                     {
                         Pump(false);
@@ -290,6 +291,7 @@ namespace EvlaBex.PhoneHost
                 foreach (var line in Asked)
                     sb.AppendLine("phone: " + line);
                 Asked.Clear();
+                LastShown = sb.ToString();
             }
             return sb.ToString();
         }

@@ -284,11 +284,8 @@ namespace System.Windows.Controls
         internal void ScrollTo(int index)
         {
             Scroller.VerticalOffset = Math.Max(0, Math.Min(index, View.Count - 1));
-            if (FirstVisible + Screenful > Extent)
-            {
-                Extent = FirstVisible + Screenful;
-                Redraw();
-            }
+            Extent = FirstVisible + Screenful;
+            Redraw();
         }
 
         internal override DependencyObject TemplateChild(string childName) { return childName == "ScrollViewer" ? Scroller : null; }
