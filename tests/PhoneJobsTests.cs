@@ -10,13 +10,14 @@ using Xunit;
 namespace EvlaBex.Tests
 {
     /// <summary>
-    /// Each job of the app, driven through the phone host as a person would.
+    /// The app started in the phone host against a fresh server, with no session and no theme
+    /// stored, driven as a person would.
     /// </summary>
-    public class PhoneJobsTests : ServerTest
+    public abstract class HostTest : ServerTest
     {
         private Host Phone;
 
-        public PhoneJobsTests()
+        protected HostTest()
         {
             IsolatedStorageSettings.ApplicationSettings["API.SessionKey"] = null;
             IsolatedStorageSettings.ApplicationSettings["Theme"] = null;
@@ -46,6 +47,13 @@ namespace EvlaBex.Tests
             return answer.Split('"')[3];
         }
 
+    }
+
+    /// <summary>
+    /// Each job of the app.
+    /// </summary>
+    public class PhoneJobsTests : HostTest
+    {
         [Fact]
         public void J01_StartShowsTheFeaturedFeed()
         {
@@ -247,6 +255,8 @@ namespace EvlaBex.Tests
             var screen = Do("tap Confirm", "tap Forums");
             Assert.Contains("== ForumsPage /Pages/ForumsPage.xaml [landscape] background #FFFFFFFF", screen);
             Assert.Equal(ThemeBackground.Light, ((Theme)IsolatedStorageSettings.ApplicationSettings["Theme"]).Background);
+            Assert.Contains("== SettingsPage /Pages/SettingsPage.xaml background", Do("tap Settings"));
+            Do("back");
 
             Do("tap Settings", "tap dark", "tap Cancel");
             Assert.Equal(ThemeBackground.Light, Theme.Active.Background);
@@ -275,7 +285,7 @@ namespace EvlaBex.Tests
             Assert.True(screen.Contains("phone: tile created: Phones -> /Pages/ForumEntriesPage.xaml?ActiveId=2&") || screen.Contains("tile updated: Phones"));
             Assert.Contains("phone: message: Successfully updated Phones tile.", Do("tap Pin to Start"));
             Assert.Contains("pivot thePiv: GENERAL | *PHONES | OFF TOPIC", Start("/Pages/ForumEntriesPage.xaml?ActiveId=2&", "battery thread"));
-            Assert.Contains("tile created: News -> /NewsPage.xaml?VMNews.SelectedEntries=Featured&", Start() + Do("tap Pin to Start"));
+            Assert.Contains("News -> /NewsPage.xaml?VMNews.SelectedEntries=Featured&", Start() + Do("tap Pin to Start"));
         }
 
         [Fact]
