@@ -224,15 +224,12 @@ namespace System.Windows.Controls
                 }
                 Drawn.Add(container);
             }
-            OnItemsChanged();
         }
 
         internal virtual FrameworkElement MakeContainer(object item)
         {
             return item as FrameworkElement ?? (ItemTemplate != null ? ItemTemplate.LoadContent() : new TextBlock { Text = item == null ? "" : item.ToString() });
         }
-
-        internal virtual void OnItemsChanged() { }
 
         protected virtual void PrepareContainerForItemOverride(DependencyObject element, object item) { }
     }
@@ -266,10 +263,9 @@ namespace System.Windows.Controls
     {
         internal const int Screenful = 6;
         private readonly ScrollViewer Scroller = new ScrollViewer();
-        private int Extent = Screenful;
 
         internal int FirstVisible { get { return (int)Scroller.VerticalOffset; } }
-        internal override int DrawnCount { get { return Extent; } }
+        internal override int DrawnCount { get { return FirstVisible + Screenful; } }
 
         public void ScrollIntoView(object item)
         {
@@ -284,7 +280,6 @@ namespace System.Windows.Controls
         internal void ScrollTo(int index)
         {
             Scroller.VerticalOffset = Math.Max(0, Math.Min(index, View.Count - 1));
-            Extent = FirstVisible + Screenful;
             Redraw();
         }
 

@@ -138,7 +138,6 @@ namespace Microsoft.Phone.Shell
         public PhoneApplicationService() { Current = this; }
 
         internal void Launch() { Launching?.Invoke(this, new LaunchingEventArgs()); }
-        internal void Close() { Closing?.Invoke(this, new ClosingEventArgs()); }
     }
 }
 

@@ -139,15 +139,13 @@ namespace System.Windows
         public Visibility Visibility { get; set; }
         public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
         public Transform RenderTransform { get; set; }
-        public bool IsHitTestVisible { get; set; } = true;
 
         public event MouseButtonEventHandler MouseLeftButtonDown;
         public event EventHandler<ManipulationStartedEventArgs> ManipulationStarted;
         public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
-        public event EventHandler<Input.GestureEventArgs> Tap;
         public event EventHandler<Input.GestureEventArgs> DoubleTap;
 
-        internal void RaiseTap() { MouseLeftButtonDown?.Invoke(this, new MouseButtonEventArgs()); Tap?.Invoke(this, new Input.GestureEventArgs()); }
+        internal void RaiseTap() { MouseLeftButtonDown?.Invoke(this, new MouseButtonEventArgs()); }
         internal bool RaiseDoubleTap() { DoubleTap?.Invoke(this, new Input.GestureEventArgs()); return DoubleTap != null; }
         internal void RaiseManipulation(Action change)
         {
@@ -170,7 +168,6 @@ namespace System.Windows
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
         public Thickness Margin { get; set; }
-        public object Tag { get; set; }
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
         public event RoutedEventHandler Loaded;
 
