@@ -32,6 +32,7 @@ namespace EvlaBex.PhoneHost
         {
             Deployment.Current.Dispatcher.Attach();
             System.Windows.Phone.Take();
+            System.IO.IsolatedStorage.IsolatedStorageSettings.Launch();
             var app = new EvlaBex.Phone.App();
             Frame = app.RootFrame;
             PhoneApplicationService.Current.Launch();

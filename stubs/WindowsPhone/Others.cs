@@ -1,6 +1,6 @@
 // Stand-ins for the rest of what EvlaBex's phone code calls: XNA's MediaLibrary (saves pictures
 // into a folder), Coding4Fun's InputPrompt, Windows.System.Launcher, the phone's
-// System.Net.HttpUtility and IsolatedStorageSettings.
+// System.Net.HttpUtility and IsolatedStorageSettings (saved to the app's isolated storage).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -93,14 +93,48 @@ namespace System.Net
 namespace System.IO.IsolatedStorage
 {
     /// <summary>
-    /// The app's settings, kept for the life of the process.
+    /// The app's settings. Save writes them, each with its type, to a file in the app's isolated
+    /// storage; a launch of the app reads them back the first time they are used.
     /// </summary>
     public class IsolatedStorageSettings
     {
-        public static IsolatedStorageSettings ApplicationSettings { get; } = new IsolatedStorageSettings();
+        private const string FileName = "ApplicationSettings.json";
+        private static IsolatedStorageSettings _applicationSettings;
         private readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+
+        public static IsolatedStorageSettings ApplicationSettings
+        {
+            get { return _applicationSettings ?? (_applicationSettings = new IsolatedStorageSettings()); }
+        }
+
+        private IsolatedStorageSettings()
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                if (!store.FileExists(FileName))
+                    return;
+                using (var stream = store.OpenFile(FileName, FileMode.Open))
+                    foreach (var saved in System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string[]>>(stream))
+                        Values[saved.Key] = saved.Value[0] == null ? null : System.Text.Json.JsonSerializer.Deserialize(saved.Value[1], Type.GetType(saved.Value[0], true));
+            }
+        }
+
+        /// <summary>
+        /// A new launch of the app: the settings are read again from the store.
+        /// </summary>
+        internal static void Launch() { _applicationSettings = null; }
 
         public object this[string key] { get { return Values[key]; } set { Values[key] = value; } }
         public bool Contains(string key) { return Values.ContainsKey(key); }
+
+        public void Save()
+        {
+            var saved = new Dictionary<string, string[]>();
+            foreach (var pair in Values)
+                saved[pair.Key] = pair.Value == null ? new string[2] : new[] { pair.Value.GetType().AssemblyQualifiedName, System.Text.Json.JsonSerializer.Serialize(pair.Value, pair.Value.GetType()) };
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var stream = store.CreateFile(FileName))
+                System.Text.Json.JsonSerializer.Serialize(stream, saved);
+        }
     }
 }

@@ -35,8 +35,8 @@ namespace EvlaBex.Phone.Imp
         {
             try
             {
-                // Only changes the in-memory settings; nothing here saves them to disk.
                 IsolatedStorageSettings.ApplicationSettings[key] = value;
+                IsolatedStorageSettings.ApplicationSettings.Save();
                 onFinished();
             }
             catch (Exception ex)
