@@ -97,7 +97,8 @@ namespace System.Windows
                     {
                         var inner = new Context { Root = ctx.Root, Assembly = ctx.Assembly, Ancestors = ancestors };
                         var element = (FrameworkElement)Build(inner, content);
-                        element.NameScope = inner.Names;
+                        // A user control keeps the names of its own XAML.
+                        element.NameScope = element.NameScope ?? inner.Names;
                         return element;
                     }
                 };

@@ -102,8 +102,6 @@ namespace EvlaBex.Phone.Controls {
 
         public ArticleEntryControl() {
             InitializeComponent();
-            AppBarHelper.CommentsAction = ToggleComments;
-            AppBarHelper.ShareAction = ToggleShare;
 
             RenderTransform = moveTransform = new CompositeTransform();
             Opacity = 0;
@@ -189,6 +187,8 @@ namespace EvlaBex.Phone.Controls {
         #region View Controller
         public void LoadEntry(ArticleEntry e) {
             ActiveArticle = App.MainVM.ActiveArticle = e;
+            AppBarHelper.CommentsAction = ToggleComments;
+            AppBarHelper.ShareAction = ToggleShare;
             AppBarHelper.Load(ArticleButtons, AppBarItems, false);
             HideOverlay();
             RefreshArticle();

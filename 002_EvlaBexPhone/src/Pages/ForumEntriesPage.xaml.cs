@@ -45,9 +45,9 @@ namespace EvlaBex.Phone.Pages
         {
             base.OnNavigatedTo(e);
 
-            // The active forum becomes the pinnable item, so pinning from this page targets that
-            // forum rather than the forum list.
-            App.MainVM.ActivePinnable = App.MainVM.Forums.Active;
+            // The forum the pivot shows becomes the pinnable item, so pinning from this page
+            // targets that forum rather than the forum list.
+            App.MainVM.ActivePinnable = this.thePiv.SelectedItem as VMForum ?? App.MainVM.Forums.Active;
 
             if (e.NavigationMode != System.Windows.Navigation.NavigationMode.Back && this.aec1.IsVisible)
             {
@@ -102,6 +102,8 @@ namespace EvlaBex.Phone.Pages
             // A forum's threads are fetched lazily, the first time its pivot item is selected
             // while its list is still empty.
             var forum = this.thePiv.SelectedItem as VMForum;
+            if (forum != null)
+                App.MainVM.ActivePinnable = forum;
             if (forum != null && forum.Items.Count == 0)
             {
                 forum.Refresh();

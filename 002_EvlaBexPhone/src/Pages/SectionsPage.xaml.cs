@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
+using Microsoft.Phone.Shell;
+using EvlaBex.Phone.Controls;
 using EvlaBex.Base;
 using EvlaBex.Base.Models;
 
@@ -19,6 +22,18 @@ namespace EvlaBex.Phone.Pages
         protected override PageSection Section
         {
             get { return PageSection.Sections; }
+        }
+
+        /// <summary>
+        /// Nothing on this page is pinnable, so the menu leaves Pin to Start out.
+        /// </summary>
+        protected override IEnumerable<IApplicationBarMenuItem> MenuItems
+        {
+            get
+            {
+                yield return AppBarHelper.SettingsItem;
+                yield return AppBarHelper.LoginItem;
+            }
         }
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
