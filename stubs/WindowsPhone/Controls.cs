@@ -176,11 +176,24 @@ namespace System.Windows.Controls
             {
                 if (_itemsSource is INotifyCollectionChanged)
                     ((INotifyCollectionChanged)_itemsSource).CollectionChanged -= Source_CollectionChanged;
+                var following = _itemsSource != null;
                 _itemsSource = value;
                 if (value is INotifyCollectionChanged)
                     ((INotifyCollectionChanged)value).CollectionChanged += Source_CollectionChanged;
+                if (following || value != null)
+                    FollowSource();
                 Redraw();
             }
+        }
+
+        /// <summary>
+        /// Items holds what the ItemsSource holds, as on the phone.
+        /// </summary>
+        private void FollowSource()
+        {
+            Items.Clear();
+            foreach (var item in _itemsSource ?? new object[0])
+                Items.Add(item);
         }
 
         internal List<object> View { get { return (_itemsSource ?? Items).Cast<object>().ToList(); } }
@@ -197,6 +210,7 @@ namespace System.Windows.Controls
         /// </summary>
         private void Source_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            FollowSource();
             if (RedrawQueued)
                 return;
             RedrawQueued = true;
