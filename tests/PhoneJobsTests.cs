@@ -21,6 +21,7 @@ namespace EvlaBex.Tests
         {
             IsolatedStorageSettings.ApplicationSettings["API.SessionKey"] = null;
             IsolatedStorageSettings.ApplicationSettings["Theme"] = null;
+            IsolatedStorageSettings.ApplicationSettings.Save();
         }
 
         protected string Start(string uri = null, string waitFor = null)
@@ -100,7 +101,7 @@ namespace EvlaBex.Tests
         public void J06_ShareCopiesMailsTextsAndPosts()
         {
             Start(null, "Apexon");
-            Do("tap Apexon");
+            Do("tap Forums", "wait General", "tap General", "back", "back", "tap Apexon");
             Assert.Contains("[copy link]", Do("tap Share"));
             Assert.DoesNotContain("[copy link]", Do("tap Share"));
             var screen = Do("tap Share", "tap copy link");
@@ -120,10 +121,12 @@ namespace EvlaBex.Tests
             Assert.Contains("indent 20, opacity 0.8:\ntext: Not sure about two days really.", screen);
             Assert.DoesNotContain("Me too.", Do("doubletap Great review"));
             Assert.Contains("Me too.", Do("doubletap Great review"));
+            Do("scroll lb down", "back", "back");
+            Assert.Contains("list lb: 1 items, from 1", Do("tap Corvid", "tap Comments", "wait Foldables"));
 
             Do("back", "back");
             Server.Dispose();
-            Assert.Contains("phone: message: ", Do("tap Corvid", "wait message"));
+            Assert.Contains("phone: message: ", Do("tap Brightline", "wait message"));
         }
 
         [Fact]
@@ -152,7 +155,9 @@ namespace EvlaBex.Tests
             Assert.False(API.IsLoggedIn);
             Assert.Contains("phone: message: You are logged in.", Do("type tbPassword evlabex1", "tap login", "wait logged in"));
             Assert.True(API.IsLoggedIn);
-            Do("tap logout");
+            Start(null, "Apexon");
+            Assert.Contains("prompt: Add Comment", Do("tap Apexon", "tap Comments", "tap Add Comment"));
+            Do("cancel", "back", "back", "tap Login", "tap logout");
             Assert.False(API.IsLoggedIn);
         }
 
@@ -280,11 +285,13 @@ namespace EvlaBex.Tests
         public void J19_PinningMakesOrUpdatesATileThatReopensTheForum()
         {
             Start("/Pages/ForumsPage.xaml", "Phones");
-            Do("tap Phones", "wait battery");
+            Assert.Contains("[Feature requests]", Do("tap General", "wait Feature requests"));
+            Do("swipe left", "wait battery");
             var screen = Do("tap Pin to Start");
             Assert.True(screen.Contains("phone: tile created: Phones -> /Pages/ForumEntriesPage.xaml?ActiveId=2&") || screen.Contains("tile updated: Phones"));
             Assert.Contains("phone: message: Successfully updated Phones tile.", Do("tap Pin to Start"));
             Assert.Contains("pivot thePiv: GENERAL | *PHONES | OFF TOPIC", Start("/Pages/ForumEntriesPage.xaml?ActiveId=2&", "battery thread"));
+            Assert.Contains("Successfully updated Phones tile.", Do("tap Pin to Start"));
             Assert.Contains("News -> /NewsPage.xaml?VMNews.SelectedEntries=Featured&", Start() + Do("tap Pin to Start"));
         }
 
@@ -294,7 +301,7 @@ namespace EvlaBex.Tests
             Start();
             Assert.Contains("app bar: [News (disabled)] [Sections] [Forums] [Media] | menu: Pin to Start, Settings, Login, About", Do("tick"));
             Assert.Contains("app bar: [News] [Sections] [Forums] [Media (disabled)]", Do("tap Media"));
-            Assert.Contains("app bar: [News] [Sections (disabled)] [Forums] [Media]", Do("tap Sections"));
+            Assert.Contains("app bar: [News] [Sections (disabled)] [Forums] [Media] | menu: Settings, Login, About", Do("tap Sections"));
             Assert.Contains("app bar: [News] [Sections] [Forums (disabled)] [Media]", Do("tap Forums"));
             Assert.Contains("== NewsPage", Do("tap News"));
         }
