@@ -196,7 +196,7 @@ namespace System.Windows.Controls
                 Items.Add(item);
         }
 
-        internal List<object> View { get { return (_itemsSource ?? Items).Cast<object>().ToList(); } }
+        internal List<object> View { get { return Items.ToList(); } }
 
         /// <summary>
         /// How many items are drawn from the start of the list; all of them but in a list box.

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
@@ -114,8 +115,8 @@ namespace System.IO.IsolatedStorage
                 if (!store.FileExists(FileName))
                     return;
                 using (var stream = store.OpenFile(FileName, FileMode.Open))
-                    foreach (var saved in System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string[]>>(stream))
-                        Values[saved.Key] = saved.Value[0] == null ? null : System.Text.Json.JsonSerializer.Deserialize(saved.Value[1], Type.GetType(saved.Value[0], true));
+                    foreach (var saved in JsonSerializer.Deserialize<Dictionary<string, string[]>>(stream))
+                        Values[saved.Key] = saved.Value[0] == null ? null : JsonSerializer.Deserialize(saved.Value[1], Type.GetType(saved.Value[0], true));
             }
         }
 
@@ -131,10 +132,10 @@ namespace System.IO.IsolatedStorage
         {
             var saved = new Dictionary<string, string[]>();
             foreach (var pair in Values)
-                saved[pair.Key] = pair.Value == null ? new string[2] : new[] { pair.Value.GetType().AssemblyQualifiedName, System.Text.Json.JsonSerializer.Serialize(pair.Value, pair.Value.GetType()) };
+                saved[pair.Key] = pair.Value == null ? new string[2] : new[] { pair.Value.GetType().AssemblyQualifiedName, JsonSerializer.Serialize(pair.Value, pair.Value.GetType()) };
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             using (var stream = store.CreateFile(FileName))
-                System.Text.Json.JsonSerializer.Serialize(stream, saved);
+                JsonSerializer.Serialize(stream, saved);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace EvlaBex.Phone.Pages
 
             // The forum the pivot shows becomes the pinnable item, so pinning from this page
             // targets that forum rather than the forum list.
-            App.MainVM.ActivePinnable = this.thePiv.SelectedItem as VMForum ?? App.MainVM.Forums.Active;
+            App.MainVM.ActivePinnable = this.thePiv.SelectedItem as VMForum;
 
             if (e.NavigationMode != System.Windows.Navigation.NavigationMode.Back && this.aec1.IsVisible)
             {
