@@ -67,7 +67,7 @@ namespace EvlaBex.Tests
         [Fact]
         public void J02_ScrollingPagesToTheEndAndTheTopRefreshes()
         {
-            Start(null, "Apexon");
+            Start(null, "8 items");
             Assert.Contains("list listbox: 13 items, from 7", Do("scroll listbox down", "wait 13 items"));
             Assert.Contains("list listbox: 13 items, from 13", Do("scroll listbox down"));
             Assert.Contains("list listbox: 8 items, from 1", Do("scroll listbox top", "wait 8 items"));
@@ -133,7 +133,7 @@ namespace EvlaBex.Tests
         public void J08_AddingACommentNeedsLoginAndStandsInTheTree()
         {
             Start(null, "Apexon");
-            var screen = Do("tap Apexon", "tap Comments", "tap Add Comment");
+            var screen = Do("tap Apexon", "tap Comments", "wait Me too", "tap Add Comment");
             Assert.Contains("phone: message: You must be logged in to post.", screen);
             Assert.DoesNotContain("prompt:", screen);
 
@@ -229,7 +229,7 @@ namespace EvlaBex.Tests
         public void J15_VideosPlayInTheMediaPlayer()
         {
             Start("/Pages/MediaPage.xaml", "in pictures");
-            Do("swipe left", "wait Live show");
+            Do("swipe left", "wait Novatek TV demo");
             Assert.Contains("phone: task: media player http://media.example.com/video/401.mp4", Do("tap Apexon X2 video review"));
             Assert.DoesNotContain("phone:", Do("tap Live show teaser"));
             Assert.Contains("phone: message: An error occured when attempting to load the video.", Do("tap Novatek TV demo"));
