@@ -67,6 +67,11 @@ namespace EvlaBex.Tests
             UI.WaitFor(() => !feed.IsRefreshing);
             feed.NoResult = false;
             Assert.Equal(12, LoadMore(feed).Length);
+
+            feed.NoResult = true;
+            LoadMore(feed);
+            feed.NoResult = false;
+            Assert.Equal(13, LoadMore(feed).Length);
         }
 
         private VMComments LoadComments(long articleId)

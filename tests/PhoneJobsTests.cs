@@ -223,6 +223,11 @@ namespace EvlaBex.Tests
             var screen = Do("tap Save to phone", "wait Save Success");
             Assert.Contains("phone: picture saved: ", screen);
             Assert.Contains("(93 bytes)", screen);
+
+            // Opened with no gallery, as after the app was closed on this page: a swipe springs
+            // back and Save does nothing.
+            Start("/Pages/GalleryPage.xaml");
+            Assert.DoesNotContain("phone: error", Do("swipe left", "tap Save to phone"));
         }
 
         [Fact]

@@ -93,6 +93,7 @@ namespace EvlaBex.Base.Models
                 });
             }, e =>
             {
+                LastPageLoaded = lastPageLoaded;
                 IsRefreshing = false;
             });
 
@@ -121,6 +122,10 @@ namespace EvlaBex.Base.Models
                         AddUniqueEntries(result.Entries);
                         this.IsLoading = false;
                     });
+                }
+                else
+                {
+                    this.IsLoading = false;
                 }
             }, e =>
             {

@@ -89,8 +89,8 @@ namespace System.Windows.Media.Animation
         public static void SetTargetProperty(Timeline timeline, PropertyPath path) { Paths[timeline] = path; }
 
         /// <summary>
-        /// Runs to the end at once: each animation's target takes its To value, then Completed
-        /// is raised on the UI thread.
+        /// Runs to the end at once: each animation's target takes its To value and holds it until
+        /// Stop, then Completed is raised on the UI thread.
         /// </summary>
         public void Begin()
         {
@@ -98,9 +98,15 @@ namespace System.Windows.Media.Animation
             {
                 var animation = child as DoubleAnimation;
                 if (animation != null && animation.To.HasValue)
-                    Targets[child].SetValue(Paths[child].Property, animation.To.Value);
+                    Targets[child].SetAnimatedValue(Paths[child].Property, animation.To.Value);
             }
             Dispatcher.BeginInvoke(() => Completed?.Invoke(this, EventArgs.Empty));
+        }
+
+        public void Stop()
+        {
+            foreach (var child in Children)
+                Targets[child].SetAnimatedValue(Paths[child].Property, null);
         }
     }
 }

@@ -62,19 +62,42 @@ namespace System.Windows
     public abstract class DependencyObject
     {
         private readonly Dictionary<DependencyProperty, object> Values = new Dictionary<DependencyProperty, object>();
+        /// <summary>
+        /// Values a storyboard holds; they cover the local values until the storyboard stops.
+        /// </summary>
+        private readonly Dictionary<DependencyProperty, object> Animated = new Dictionary<DependencyProperty, object>();
 
         public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
 
         public object GetValue(DependencyProperty dp)
         {
             object value;
-            return Values.TryGetValue(dp, out value) ? value : dp.Default;
+            return Animated.TryGetValue(dp, out value) || Values.TryGetValue(dp, out value) ? value : dp.Default;
         }
 
         public void SetValue(DependencyProperty dp, object value)
         {
             var old = GetValue(dp);
             Values[dp] = value;
+            Changed(dp, old);
+        }
+
+        /// <summary>
+        /// Sets the value a storyboard holds, or with null lets the local value show again.
+        /// </summary>
+        internal void SetAnimatedValue(DependencyProperty dp, object value)
+        {
+            var old = GetValue(dp);
+            if (value == null)
+                Animated.Remove(dp);
+            else
+                Animated[dp] = value;
+            Changed(dp, old);
+        }
+
+        private void Changed(DependencyProperty dp, object old)
+        {
+            var value = GetValue(dp);
             if (Equals(old, value))
                 return;
             if (dp.Metadata != null && dp.Metadata.PropertyChangedCallback != null)

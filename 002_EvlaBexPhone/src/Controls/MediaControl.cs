@@ -43,7 +43,7 @@ namespace EvlaBex.Phone.Controls
                 {
                     var pivotItem = item as PivotItem;
                     IVMEntries vmEntry = pivotItem.DataContext as IVMEntries;
-                    if (vmEntry.DisplayName == section)
+                    if (vmEntry != null && vmEntry.DisplayName == section)
                         mediaPiv.SelectedItem = item;
                 }
             }

@@ -33,13 +33,13 @@ namespace EvlaBex.Phone.Imp
             try
             {
                 var file = GetFileName(userState.OriginalUri);
+                // Reading Result rethrows any download error, which lands in the catch and goes to
+                // OnError before the old file is touched.
+                using (var fileResult = e.Result)
                 using (var storage = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     using (var isoStream = new IsolatedStorageFileStream(file, System.IO.FileMode.Create, storage))
                     {
-                        // Reading Result rethrows any download error, which lands in the catch and
-                        // goes to OnError.
-                        var fileResult = e.Result;
                         fileResult.CopyTo(isoStream);
                         fileResult.Close();
                         isoStream.Close();

@@ -146,6 +146,8 @@ namespace EvlaBex.Phone.Pages
                     case PageOrientation.Landscape:
                     case PageOrientation.LandscapeLeft:
                     case PageOrientation.LandscapeRight:
+                        // Taken off first, so a page shown again is not subscribed twice.
+                        this.OrientationChanged -= BasePage_OrientationChanged;
                         this.OrientationChanged += BasePage_OrientationChanged;
                         this.ChangeSupportedOrientation = true;
                         this.SupportedOrientationAfterChange = forceOrientation;

@@ -237,6 +237,8 @@ namespace EvlaBex.Phone.Pages
 
             sb.Completed += (s, e) =>
             {
+                // Stopped, so the held values give way to the ones the callback sets.
+                sb.Stop();
                 storyboardCompleted();
                 _CanNotManipulate = false;
             };
@@ -248,6 +250,7 @@ namespace EvlaBex.Phone.Pages
         {
             Animate(leftTransform, LEFT_START, centerTransform, 0, rightTransform, RIGHT_START, () =>
             {
+                ResetTranslations();
             });
         }
 
@@ -332,7 +335,7 @@ namespace EvlaBex.Phone.Pages
 
         void MoveNext ()
         {
-            if (_Index >= _Images.Count - 1)
+            if (_Images == null || _Index >= _Images.Count - 1)
             {
                 AnimateHome();
                 return;
@@ -456,6 +459,9 @@ namespace EvlaBex.Phone.Pages
         void SaveImage ()
         {
             // Downloads the original image address of the picture currently in the centre slot.
+            // With no gallery open, or one with no photos, there is nothing to save.
+            if (_Images == null || _Images.Count == 0)
+                return;
             var path = _Images[_Index];
             var webClient = new WebClient();
 
@@ -465,7 +471,8 @@ namespace EvlaBex.Phone.Pages
                     {
                         var mediaLibrary = new MediaLibrary();
                         // The saved name is the prefix plus the current local time as text.
-                        mediaLibrary.SavePicture("EvlaBex_Image_" + DateTime.Now, e.Result);
+                        using (var stream = e.Result)
+                            mediaLibrary.SavePicture("EvlaBex_Image_" + DateTime.Now, stream);
 
                         MessageBox.Show("Image was saved to your photo hub (Saved Pictures).", "Save Success", MessageBoxButton.OK);
                     }
