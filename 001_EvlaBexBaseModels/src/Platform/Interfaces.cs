@@ -38,7 +38,7 @@ namespace EvlaBex.Base.Platform
     }
 
     /// <summary>
-    /// The player's state; the first four values stand in the order of the phone's own.
+    /// The player's state, named as the phone's own.
     /// </summary>
     public enum AudioPlayState
     {

@@ -46,7 +46,12 @@ namespace EvlaBex.Phone.Imp
 
         public Base.Platform.AudioPlayState CurrentState
         {
-            get { return (Base.Platform.AudioPlayState)BackgroundAudioPlayer.Instance.PlayerState; }
+            get
+            {
+                // Taken by name; a phone state the app does not name is Unknown.
+                Base.Platform.AudioPlayState state;
+                return Enum.TryParse(BackgroundAudioPlayer.Instance.PlayerState.ToString(), out state) ? state : Base.Platform.AudioPlayState.Unknown;
+            }
         }
 
         public bool IsPlaying()
