@@ -16,7 +16,7 @@ namespace EvlaBex.Phone.Controls {
 	using EvlaBex.Phone.Pages;
 
 	public class AppBarState {
-		public IApplicationBarIconButton[] Butons { get; set; }
+		public IApplicationBarIconButton[] Buttons { get; set; }
 		public IApplicationBarMenuItem[] Items { get; set; }
 		public bool IsMini { get; set; }
 	}
@@ -102,7 +102,7 @@ namespace EvlaBex.Phone.Controls {
 
 			public double Opacity { get; set; }
 
-			public event EventHandler<ApplicationBarStateChangedEventArgs> StateChanged = (param0, param1) => { };
+			public event EventHandler<ApplicationBarStateChangedEventArgs> StateChanged = (s, e) => { };
 
 			public static readonly EmptyBar Default = new EmptyBar();
 		}
@@ -147,7 +147,7 @@ namespace EvlaBex.Phone.Controls {
 				// buttons and items. Restoring them re-adds those instances, whose click handlers
 				// are still attached.
 				return new AppBarState() {
-					Butons = Bar.Buttons.Cast<IApplicationBarIconButton>().ToArray(),
+					Buttons = Bar.Buttons.Cast<IApplicationBarIconButton>().ToArray(),
 					Items = Bar.MenuItems.Cast<IApplicationBarMenuItem>().ToArray(),
 					IsMini = Bar.Mode == ApplicationBarMode.Minimized
 				};
@@ -179,7 +179,7 @@ namespace EvlaBex.Phone.Controls {
 		/// The state must not be null, but its button and item arrays may be.
 		/// </summary>
 		public static void Load(AppBarState state) {
-			Load(state.Butons, state.Items, state.IsMini);
+			Load(state.Buttons, state.Items, state.IsMini);
 		}
 
 		public static void Load(IEnumerable<IApplicationBarIconButton> buttons, IEnumerable<IApplicationBarMenuItem> menuItems, bool mini) {

@@ -121,14 +121,14 @@ namespace EvlaBex.Phone.Controls {
             RefreshArticle();
         }
 
-        private void CreateStoryBoard(ref Storyboard sb, double fromY, double toY, double Opacity) {
+        private void CreateStoryBoard(ref Storyboard sb, double fromY, double toY, double opacity) {
             var da = new DoubleAnimation {
                 To = toY,
                 From = fromY
             };
 
             var fader = new DoubleAnimation {
-                To = Opacity,
+                To = opacity,
             };
 
             da.Duration = fader.Duration = sbDuration;

@@ -103,13 +103,13 @@ namespace EvlaBex.Phone.Controls
 				},
 			};
 
-			popUp.Completed += (s, popUp_Completed) =>
+			popUp.Completed += (s, e) =>
 			{
 				this.IsAddCommentDialogVisible = false;
 				// Only OK posts; Cancel closes the prompt without sending anything.
-				if (popUp_Completed.PopUpResult == PopUpResult.Ok)
+				if (e.PopUpResult == PopUpResult.Ok)
 				{
-					onSuccess(popUp_Completed.Result);
+					onSuccess(e.Result);
 				}
 			};
 

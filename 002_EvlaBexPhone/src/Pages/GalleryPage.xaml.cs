@@ -32,7 +32,7 @@ namespace EvlaBex.Phone.Pages
         /// <summary>
         /// Length of each slide or snap-back animation.
         /// </summary>
-        TimeSpan TrasitionDuration = TimeSpan.FromMilliseconds(225);
+        TimeSpan TransitionDuration = TimeSpan.FromMilliseconds(225);
         /// <summary>
         /// Resting X offsets of the side images, one page width off each side. InitializeDimensions
         /// recomputes them.
@@ -112,10 +112,10 @@ namespace EvlaBex.Phone.Pages
 
             // A swipe commits once it has moved more than 17.6% of the page width. On a 480-wide
             // page that is 84.48 px; shorter drags spring back.
-            var width = ActualWidth * 0.176;
-            var left = Math.Abs(centerTransform.TranslateX);
+            var threshold = ActualWidth * 0.176;
+            var distance = Math.Abs(centerTransform.TranslateX);
 
-            if (left > width)
+            if (distance > threshold)
             {
                 if (centerTransform.TranslateX > 0)
                     MovePrevious();
@@ -303,7 +303,7 @@ namespace EvlaBex.Phone.Pages
             var dax = new DoubleAnimation();
 
             dax.To = x;
-            dax.Duration = TrasitionDuration;
+            dax.Duration = TransitionDuration;
             sb.Children.Add(dax);
 
             Storyboard.SetTarget(dax, obj);
