@@ -113,10 +113,10 @@ namespace EvlaBex.Phone.Controls {
             Height = height;
 
             CreateStoryBoard(ref hideSB, 0, height, 0);
-            CreateStoryBoard(ref showSB, (height * 0.20), 0, 1);
+            CreateStoryBoard(ref showSB, height * 0.20, 0, 1);
 
             if (!IsVisible) {
-                moveTransform.TranslateY = (height);
+                moveTransform.TranslateY = height;
             }
             RefreshArticle();
         }

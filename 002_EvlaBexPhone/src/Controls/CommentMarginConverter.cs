@@ -19,11 +19,8 @@ namespace EvlaBex.Phone.Controls {
         }
 
         private static double GetParam (object param) {
-            double x;
             try {
-                x = double.Parse(param.ToString());
-                return x;
-
+                return double.Parse(param.ToString());
             } catch { }
             return 1;
         }

@@ -33,10 +33,9 @@ namespace EvlaBex.Phone.Controls
         /// </summary>
         public void LoadFromQueryStrings(Dictionary<string, string> queryStrings)
         {
-            if (queryStrings.ContainsKey("VMMedia.ActiveSection"))
+            if (queryStrings.ContainsKey(VMMedia.ACTIVE_SECTION_QS))
             {
-                string section = queryStrings["VMMedia.ActiveSection"];
-                var media = App.MainVM.Media;
+                string section = queryStrings[VMMedia.ACTIVE_SECTION_QS];
 
                 // Look for the correct pivot item
                 foreach (var item in mediaPiv.Items)

@@ -16,7 +16,7 @@ namespace EvlaBex.Phone.Imp
         {
             // Rebuilds the current page address with the item's query strings so the tile reopens
             // this page on that item.
-            var frame = ((App)Application.Current).RootFrame as PhoneApplicationFrame;
+            var frame = ((App)Application.Current).RootFrame;
             var current = frame.CurrentSource.ToString();
             // Keeps the address up to and including "xaml", dropping any existing query. An
             // address without "xaml" keeps only its first three characters.

@@ -116,12 +116,12 @@ namespace EvlaBex.Phone.Pages
             if (String.IsNullOrEmpty(uri))
             {
                 return queryStrings;
-            };
+            }
             var indexOfQs = uri.IndexOf('?');
             if (indexOfQs < 0)
             {
                 return queryStrings;
-            };
+            }
             var values = uri.Substring(indexOfQs + 1);
             var parameters = values.Split(new string[] { "&" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var parameter in parameters)

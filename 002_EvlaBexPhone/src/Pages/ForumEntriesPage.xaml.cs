@@ -59,10 +59,9 @@ namespace EvlaBex.Phone.Pages
         {
             // The base back handling is not called; Back is cancelled only while an article is
             // being viewed.
-            var isViewing = IsViewing;
-            e.Cancel = isViewing;
+            e.Cancel = IsViewing;
 
-            if (isViewing)
+            if (IsViewing)
             {
                 HideArticle();
             }

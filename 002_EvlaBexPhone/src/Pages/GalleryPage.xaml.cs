@@ -203,8 +203,8 @@ namespace EvlaBex.Phone.Pages
 
             // At scale 1 or below, the picture stays centred. For example, width 480 at scale 0.5
             // gives X = 120.
-            var x = _ImageScale > 1 ? _ImageTranslation.X + p.X : (center.ActualWidth - ((center).ActualWidth * scale)) / 2;
-            var y = _ImageScale > 1 ? _ImageTranslation.Y + p.Y : (center.ActualHeight - ((center).ActualHeight * scale)) / 2;
+            var x = _ImageScale > 1 ? _ImageTranslation.X + p.X : (center.ActualWidth - (center.ActualWidth * scale)) / 2;
+            var y = _ImageScale > 1 ? _ImageTranslation.Y + p.Y : (center.ActualHeight - (center.ActualHeight * scale)) / 2;
 
             UpdatePicture(scale, new Point(x, y));
         }
@@ -259,7 +259,7 @@ namespace EvlaBex.Phone.Pages
             // Range allowed for the pan: from -(actual × scale − actual) up to 0, which keeps the
             // scaled image covering the view. Width 480 at scale 2 gives the range -480..0. At
             // scale 1 the range is exactly 0.
-            var min = -(actual * scale - (actual));
+            var min = -(actual * scale - actual);
             var max = 0;
 
             if (value > max)
@@ -443,8 +443,8 @@ namespace EvlaBex.Phone.Pages
             }
             else
             {
-                centerTransform.TranslateX = _ImageTranslation.X = (center.ActualWidth - ((center).ActualWidth * _ImageScale)) / 2;
-                centerTransform.TranslateY = _ImageTranslation.Y = (center.ActualHeight - ((center).ActualHeight * _ImageScale)) / 2;
+                centerTransform.TranslateX = _ImageTranslation.X = (center.ActualWidth - (center.ActualWidth * _ImageScale)) / 2;
+                centerTransform.TranslateY = _ImageTranslation.Y = (center.ActualHeight - (center.ActualHeight * _ImageScale)) / 2;
             }
         }
 

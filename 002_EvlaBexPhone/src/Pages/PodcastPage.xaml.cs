@@ -156,7 +156,7 @@ namespace EvlaBex.Phone.Pages
 		private void PositionIndicator_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
 		{
 			VMPodcast podcast = GetActivePodcast();
-			var newPos = TimeSpan.FromSeconds((double)positionIndicator.Value);
+			var newPos = TimeSpan.FromSeconds(positionIndicator.Value);
 			podcast.Seek(newPos);
 
 			_canUpdatePosition = true;
@@ -358,5 +358,5 @@ namespace EvlaBex.Phone.Pages
 		}
 
 		#endregion
-	};
+	}
 }
