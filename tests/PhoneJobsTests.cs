@@ -56,7 +56,7 @@ namespace EvlaBex.Tests
     public class PhoneJobsTests : HostTest
     {
         [Fact]
-        public void J01_StartShowsTheFeaturedFeed()
+        public void StartShowsTheFeaturedFeed()
         {
             var screen = Start(null, "Apexon");
             Assert.Contains("== NewsPage /NewsPage.xaml", screen);
@@ -65,7 +65,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J02_ScrollingPagesToTheEndAndTheTopRefreshes()
+        public void ScrollingPagesToTheEndAndTheTopRefreshes()
         {
             Start(null, "8 items");
             Assert.Contains("list listbox: 13 items, from 7", Do("scroll listbox down", "wait 13 items"));
@@ -74,7 +74,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J03_J04_ArticleViewerOpensInIEAndBackClosesItFirst()
+        public void ArticleViewerOpensInIEAndBackClosesItFirst()
         {
             Start(null, "Apexon");
             var screen = Do("tap Apexon", "wait browser");
@@ -89,7 +89,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J05_LinksInTheArticleOpenTheBrowserOrTellOfABadOne()
+        public void LinksInTheArticleOpenTheBrowserOrTellOfABadOne()
         {
             Start(null, "Apexon");
             Do("tap Apexon");
@@ -98,7 +98,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J06_ShareCopiesMailsTextsAndPosts()
+        public void ShareCopiesMailsTextsAndPosts()
         {
             Start(null, "Apexon");
             Do("tap Forums", "wait General", "tap General", "back", "back", "tap Apexon");
@@ -113,7 +113,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J07_CommentsShowAsATreeAndDoubleTapFoldsReplies()
+        public void CommentsShowAsATreeAndDoubleTapFoldsReplies()
         {
             Start(null, "Apexon");
             var screen = Do("tap Apexon", "tap Comments", "wait Me too");
@@ -130,7 +130,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J08_AddingACommentNeedsLoginAndStandsInTheTree()
+        public void AddingACommentNeedsLoginAndStandsInTheTree()
         {
             Start(null, "Apexon");
             var screen = Do("tap Apexon", "tap Comments", "wait Me too", "tap Add Comment");
@@ -147,7 +147,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J09_LoginReportsAWrongPasswordAndLogoutEndsTheSession()
+        public void LoginReportsAWrongPasswordAndLogoutEndsTheSession()
         {
             Start();
             Do("tap Login", "type tbUserName reader", "type tbPassword nope");
@@ -162,7 +162,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J10_TheAuthorizeLinkLogsInWithItsKey()
+        public void TheAuthorizeLinkLogsInWithItsKey()
         {
             var screen = Start("verge-iphone://authorize?session_key=" + SessionKey(), "logged in");
             Assert.Contains("== LoginPage /Pages/LoginPage.xaml?SessionId=", screen);
@@ -171,7 +171,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J11_SectionsOpenTheirArticles()
+        public void SectionsOpenTheirArticles()
         {
             Start(null, "Apexon");
             Assert.Contains("[Culture]\n[Reviews]\n[Science]", Do("tap Sections", "wait Science"));
@@ -186,7 +186,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J12_ForumsOpenTheirThreadsInTheViewer()
+        public void ForumsOpenTheirThreadsInTheViewer()
         {
             Start(null, "Apexon");
             Assert.Contains("[Off topic]", Do("tap Forums", "wait Off topic"));
@@ -199,7 +199,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J13_MediaSectionsLoadWhenFirstShown()
+        public void MediaSectionsLoadWhenFirstShown()
         {
             Start(null, "Apexon");
             var screen = Do("tap Media", "wait in pictures");
@@ -210,7 +210,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J14_GallerySwipesZoomsAndSaves()
+        public void GallerySwipesZoomsAndSaves()
         {
             Start("/Pages/MediaPage.xaml", "in pictures");
             Assert.Contains("photo=1\n", Do("tap Apexon X2 in pictures"));
@@ -231,7 +231,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J15_VideosPlayInTheMediaPlayer()
+        public void VideosPlayInTheMediaPlayer()
         {
             Start("/Pages/MediaPage.xaml", "in pictures");
             Do("swipe left", "wait Novatek TV demo");
@@ -242,7 +242,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J16_PodcastsPlayPauseAndSeek()
+        public void PodcastsPlayPauseAndSeek()
         {
             Start("/Pages/MediaPage.xaml?VMMedia.ActiveSection=Podcasts", "Podcast 41");
             Assert.Contains("phone: audio: Playing EvlaBex Podcast 41", Do("tap play / pause"));
@@ -258,7 +258,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J17_J21_SettingsApplyAndStoreTheThemeOrRevert()
+        public void SettingsApplyAndStoreTheThemeOrRevert()
         {
             Start();
             Do("tap Settings", "tap use phone theme", "select accentColors 2", "tap light", "select lpOreintations 2");
@@ -276,7 +276,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J18_AboutShowsTheVersionAndLaunchesTheStore()
+        public void AboutShowsTheVersionAndLaunchesTheStore()
         {
             Start();
             var screen = Do("tap About");
@@ -287,7 +287,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J19_PinningMakesOrUpdatesATileThatReopensTheForum()
+        public void PinningMakesOrUpdatesATileThatReopensTheForum()
         {
             Start("/Pages/ForumsPage.xaml", "Phones");
             Assert.Contains("[Feature requests]", Do("tap General", "wait Feature requests"));
@@ -301,7 +301,7 @@ namespace EvlaBex.Tests
         }
 
         [Fact]
-        public void J20_AppBarNavigatesAndDisablesTheCurrentSection()
+        public void AppBarNavigatesAndDisablesTheCurrentSection()
         {
             Start();
             Assert.Contains("app bar: [News (disabled)] [Sections] [Forums] [Media] | menu: Pin to Start, Settings, Login, About", Do("tick"));
