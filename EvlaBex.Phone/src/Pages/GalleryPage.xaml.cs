@@ -51,7 +51,7 @@ namespace EvlaBex.Phone.Pages
 
             // The save menu item reaches this page through the helper, so the action must be wired
             // before the bar is used.
-            AppBarHelper.SaveImageAction = new Action(SaveImage);
+            AppBarHelper.SaveImageAction = SaveImage;
 
             ApplicationBar.Opacity = 0.5;
 
